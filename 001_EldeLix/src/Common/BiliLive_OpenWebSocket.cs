@@ -1,0 +1,9 @@
+namespace EldeLix.Common
+{
+    /// <summary>
+    /// Empty type.
+    /// </summary>
+    public class BiliLive_OpenWebSocket
+    {
+    }
+}

@@ -1,0 +1,48 @@
+using OblaZa.PlayerModel;
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+namespace EldeLix.Common;
+
+/// <summary>
+/// Turns LRC text into lyric lines sorted by time.
+/// </summary>
+public class LrcParser
+{
+    // 匹配带时间戳的正则表达式
+    private static readonly Regex LrcRegex = new(@"\[(\d{2}):(\d{2})\.(\d{2})\](.*)", RegexOptions.Compiled);
+
+    public static List<LyricLine> Parse(string lrcContent)
+    {
+        // Splitting on both characters with RemoveEmptyEntries handles CRLF and LF without
+        // producing blank lines.
+        var lines = lrcContent.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        var lyrics = new List<LyricLine>();
+
+        foreach (var line in lines)
+        {
+            var match = LrcRegex.Match(line);
+            // Lines without an mm:ss.xx stamp, such as metadata tags, are dropped.
+            if (match.Success)
+            {
+                var min = int.Parse(match.Groups[1].Value);
+                var sec = int.Parse(match.Groups[2].Value);
+                var ms = int.Parse(match.Groups[3].Value);
+                var text = match.Groups[4].Value.Trim();
+
+                // Treats the two digits as hundredths, e.g. "[01:23.45]" becomes 1 min 23.450 s.
+                var time = new TimeSpan(0, min, sec, 0, ms * 10); // 注意：这里简单按10ms处理，实际可能为100ms*n
+
+                lyrics.Add(new LyricLine
+                {
+                    Time = time,
+                    Text = text
+                });
+            }
+        }
+        // Sorted so that the current-line search can stop at the first later timestamp.
+        lyrics.Sort((a, b) => a.Time.CompareTo(b.Time));
+        return lyrics;
+    }
+}
