@@ -32,7 +32,7 @@ public class LrcParser
                 var text = match.Groups[4].Value.Trim();
 
                 // Treats the two digits as hundredths, e.g. "[01:23.45]" becomes 1 min 23.450 s.
-                var time = new TimeSpan(0, min, sec, 0, ms * 10); // 注意：这里简单按10ms处理，实际可能为100ms*n
+                var time = new TimeSpan(0, 0, min, sec, ms * 10); // 注意：这里简单按10ms处理，实际可能为100ms*n
 
                 lyrics.Add(new LyricLine
                 {

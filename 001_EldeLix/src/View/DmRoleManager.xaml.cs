@@ -1,5 +1,4 @@
 using Bili_ObneriaSong.Models;
-using HandyControl.Tools.Extension;
 using EldeLix_Mapper.Common;
 using NordaTix;
 using Newtonsoft.Json;

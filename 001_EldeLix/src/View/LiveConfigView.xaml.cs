@@ -1,9 +1,7 @@
 using Bili_ObneriaSong.Models;
 using HandyControl.Controls;
-using EldeLix.Dao;
 using EldeLix_Mapper.Common;
 using NordaTix;
-using EldeLix.Utils;
 using EldeLix.ViewModels;
 using Microsoft.Web.WebView2.Core;
 using Newtonsoft.Json;

@@ -1,4 +1,3 @@
-using EldeLix.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Controls;

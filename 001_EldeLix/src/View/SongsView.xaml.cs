@@ -16,10 +16,27 @@ namespace EldeLix.View
     public partial class SongsView : UserControl
     {
         private ObservableCollection<PlaybackQueue> playbackQueue;
+
+        /// <summary>
+        /// Local copy filled in place so bound controls keep the same collection instance.
+        /// </summary>
+        public ObservableCollection<Brrage> Brrages { get; }= new ObservableCollection<Brrage>();
+
         public SongsView(SongsViewModel songsViewModel)
         {
             InitializeComponent();
             this.DataContext = songsViewModel;
+            // Mirrors each update by clearing and re-adding; the collection is not thread-safe, so
+            // messages must arrive on the UI thread.
+            WeakReferenceMessenger.Default.Register<SongsUpdatedMessage>(this, (r, m) =>
+            {
+                var result =  m.Value;
+                Brrages.Clear();
+                foreach (var item in result)
+                {
+                    Brrages.Add(item);
+                }
+            });
         }
 
         /// <summary>

@@ -299,10 +299,10 @@ namespace MimeNex.BiliServices
                switch (packet.Header.Operation)
                {
                    // Handshake or kick-out frames are currently ignored; operations other than
-                   // MESSAGE are dropped silently.
-                   case Operation.HELLO_OR_KICKOUT:
+                   // ServerNotify are dropped silently.
+                   case Operation.AuthorityResponse:
                        break;
-                   case Operation.MESSAGE:
+                   case Operation.ServerNotify:
                        //处理发送的信息
                        OnDataReceived?.Invoke(System.Text.Encoding.UTF8.GetString(packet.PacketBody)); 
                        break;

@@ -1,13 +1,13 @@
 using System.Collections.ObjectModel;
 using System.Windows;
-using Bili_LingeSong.Models;
+using Bili_ObneriaSong.Models;
 using EldeLix_Mapper.BiliServices;
 using EldeLix_Mapper.Common;
 using OblaZa.WyMusicModel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NordaTix;
-using NordaTix.SongInfo;
+using static NordaTix.SongInfo;
 using EldeLix_Mapper.wy;
 
 namespace MimeNex.Common;

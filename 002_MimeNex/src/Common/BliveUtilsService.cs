@@ -1,7 +1,7 @@
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
-using Bili_LingeSong.Models;
+using Bili_ObneriaSong.Models;
 using EldeLix_Mapper.Common;
 using Newtonsoft.Json;
 

@@ -1,5 +1,5 @@
 /*
- * Lists connection states with implicit values 0 to 3, so default(LiveStatus) is connecting, and
+ * Lists connection states with implicit values 0 to 3, so default(LiveStatus) is Loading, and
  * reordering the members changes their numbers.
  */
 namespace OblaZa.PlayerModel
@@ -9,21 +9,21 @@ namespace OblaZa.PlayerModel
         /// <summary>
         /// 等待连接
         /// </summary>
-        connecting,
+        Loading,
         /// <summary>
         /// 连接失败
         /// </summary>
-        error,
+        Error,
 
         /// <summary>
         /// 连接成功
         /// </summary>
-        connect,
+        Success,
 
         /// <summary>
         /// 断开连接
         /// </summary>
-        close
+        Close
     }
 
 
