@@ -29,8 +29,8 @@ namespace EldeLix.Common
 
                     if (enable)
                     {
-                        // 使用当前程序集的路径
-                        string assemblyLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
+                        // 使用当前程序的路径
+                        string assemblyLocation = Environment.ProcessPath;
                         // Quoted so a path with spaces is read as one executable path.
                         key.SetValue(AppName, $"\"{assemblyLocation}\"");
                     }
@@ -63,8 +63,8 @@ namespace EldeLix.Common
                     object? value = key.GetValue(AppName);
                     if (value != null)
                     {
-                        // 与当前程序集的路径比较
-                        string currentPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+                        // 与当前程序的路径比较
+                        string currentPath = Environment.ProcessPath;
                         // Strips the quotes added on write; an entry pointing at another install
                         // path counts as disabled.
                         return value.ToString()?.Trim('"') == currentPath;

@@ -204,15 +204,18 @@ namespace EldeLix.ViewModels
                         Brrages.RemoveAt(existingSongIndex);
                     }
 
-                    // A re-requested song gets a fresh play URL before it is appended. The newly
-                    // added copy never goes through the IndexOf-not-found branch below, so it
-                    // would otherwise keep whatever url it arrived with.
-                    var cookie = _wyPlayerMapper.GetCookie();
-                    wy_SongResult wyres = _wyPlayerMapper.GetSongUrl(newSong.song.id.ToString(), cookie);
-                    // If the lookup returns null, url becomes null. An empty data array throws
-                    // instead, and the catch below logs it and skips the Add, so the song ends up
-                    // removed from the queue rather than moved.
-                    newSong.song.url = wyres?.data[0]?.url;
+                    // A re-requested music track gets a fresh play URL before it is appended. The
+                    // newly added copy never goes through the IndexOf-not-found branch below, so it
+                    // would otherwise keep whatever url it arrived with. A BV entry has no song.
+                    if (newSong.song != null)
+                    {
+                        var cookie = _wyPlayerMapper.GetCookie();
+                        wy_SongResult wyres = _wyPlayerMapper.GetSongUrl(newSong.song.id.ToString(), cookie);
+                        // If the lookup returns null, url becomes null. An empty data array throws
+                        // instead, and the catch below logs it and skips the Add, so the song ends
+                        // up removed from the queue rather than moved.
+                        newSong.song.url = wyres?.data[0]?.url;
+                    }
                     // 将歌曲移到播放列表的末尾
                     Brrages.Add(newSong);
                 }
@@ -462,18 +465,8 @@ namespace EldeLix.ViewModels
 
                     Avatar = new BitmapImage(new Uri(info.uface));
 
-                    // Handlers are attached after StartWebSocket and on every connect. Connecting
-                    // more than once adds duplicate subscriptions, so each event would then fire
-                    // its handler once per connect.
+                    // The socket's handlers are attached once, in the constructor.
                     _BiliLiveWebSocket.StartWebSocket(_LiveResult);
-
-                    _BiliLiveWebSocket.OnOpen += _BiliLiveWebSocket_OnOpen;
-
-                    _BiliLiveWebSocket.OnDataReceived += _BiliLiveWebSocket_OnDataReceived;
-
-                    _BiliLiveWebSocket.OnClose += _BiliLiveWebSocket_OnClose;
-
-                    _BiliLiveWebSocket.OnError += _BiliLiveWebSocket_OnError;
                 });
             }
         }
@@ -654,11 +647,7 @@ namespace EldeLix.ViewModels
         }
         private void _BiliLiveWebSocket_OnDataReceived(string obj)
         {
-            // The song events are subscribed after every received message. Each message adds
-            // another handler, so one song event can run its handler many times.
             _BiliMessageMapper.ParseNotice(obj);
-            _BiliMessageMapper.AddNewSongPlay += _BiliMessageMapper_AddNewSongPlay;
-            _BiliMessageMapper.SetPlayOldToNewSong += _BiliMessageMapper_SetPlayOldToNewSong;
         }
 
         private void _BiliMessageMapper_SetPlayOldToNewSong(Brrage obj)
@@ -738,11 +727,23 @@ namespace EldeLix.ViewModels
 
             _dialogService = dialogService;
 
-            // Command and user events are wired once here, unlike the song events, which are wired
-            // per message.
+            // Command, user, song and socket events are wired once here, so a reconnect does not
+            // add a second handler.
             biliMessageMapper.ProcessCommand += BiliMessageMapper_ProcessCommand;
 
             biliMessageMapper.UpdateDmData += BiliMessageMapper_UpdateDmData;
+
+            biliMessageMapper.AddNewSongPlay += _BiliMessageMapper_AddNewSongPlay;
+
+            biliMessageMapper.SetPlayOldToNewSong += _BiliMessageMapper_SetPlayOldToNewSong;
+
+            biliLiveWebSocket.OnOpen += _BiliLiveWebSocket_OnOpen;
+
+            biliLiveWebSocket.OnDataReceived += _BiliLiveWebSocket_OnDataReceived;
+
+            biliLiveWebSocket.OnClose += _BiliLiveWebSocket_OnClose;
+
+            biliLiveWebSocket.OnError += _BiliLiveWebSocket_OnError;
 
             _LiveConfig = _biliveUtilsMapper.ReadConfig();
 
