@@ -95,6 +95,16 @@ namespace EldeLix
             // The tray icon's menu bindings resolve against this view model.
             taskbarIcon.DataContext = notifyIconViewModel;
 
+            // A minimised main window goes to the tray; the tray's ShowWindowCommand brings it back.
+            mainWindow.StateChanged += (s, args) =>
+            {
+                if (mainWindow.WindowState == WindowState.Minimized)
+                {
+                    mainWindow.Hide();
+                    notifyIconViewModel.MiniNotifyMessage();
+                }
+            };
+
             this.DispatcherUnhandledException += App_DispatcherUnhandledException;
 
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
@@ -173,13 +183,17 @@ namespace EldeLix
         /// <param name="title"></param>
         public static void ShowError(string? message, string title = "应用程序错误")
         {
-            // The message box appears only from the catch branch, so it is shown only when
-            // building the image path throws.
+            // The toast uses an image from the app folder as a file URI. If building or showing
+            // the toast throws, the catch falls back to a standard message box.
             try
             {
                 string url = $"file:///{AppDomain.CurrentDomain.BaseDirectory}Images/error2.jpg";
 
-
+                new ToastContentBuilder()
+                    .AddText(title, AdaptiveTextStyle.Title)
+                    .AddText(message)
+                    .AddInlineImage(new Uri(url), "s", true, AdaptiveImageCrop.Default)
+                    .Show();
             }
             catch (Exception ex)
             {

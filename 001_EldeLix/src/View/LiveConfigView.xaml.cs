@@ -27,5 +27,14 @@ namespace EldeLix.View
             InitializeComponent();
             DataContext = liveConfigViewModel;
         }
+
+        /// <summary>
+        /// Turning the lyric switch on shows the lyrics, turning it off hides them.
+        /// </summary>
+        private void autoOpenLyric_Click(object sender, RoutedEventArgs e)
+        {
+            var viewModel = (LiveConfigViewModel)DataContext;
+            (autoOpenLyric.IsChecked == true ? viewModel.OpenShowLyric : viewModel.HideLyric).Execute(null);
+        }
     }
 }

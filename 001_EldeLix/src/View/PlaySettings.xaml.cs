@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using EldeLix.ViewModels;
 
@@ -12,6 +13,21 @@ namespace EldeLix.View
         {
             InitializeComponent();
             this.DataContext = playSettingsViewModel;
+        }
+
+        /// <summary>
+        /// A click, not Checked or Unchecked, so that loading the page saves nothing.
+        /// </summary>
+        private void AutoOpenVWin_Click(object sender, RoutedEventArgs e)
+        {
+            var viewModel = (PlaySettingsViewModel)DataContext;
+            (AutoOpenVWin.IsChecked == true ? viewModel.SetAutoOpenVWin : viewModel.ClearSetAutoOpenVWin).Execute(null);
+        }
+
+        private void BootStart_Click(object sender, RoutedEventArgs e)
+        {
+            var viewModel = (PlaySettingsViewModel)DataContext;
+            (BootStart.IsChecked == true ? viewModel.SetAutoOpen : viewModel.ClearSetAutoOpen).Execute(null);
         }
 
     }
