@@ -218,6 +218,8 @@ namespace MimeNex.BiliServices
 
         private void WebSocket_Closed(object? sender, EventArgs e)
         {
+            // While connecting, a socket that Error has already dropped had its failure counted.
+            if (isConnecting && sender != webSocket) return;
             webSocket?.Dispose();
             webSocket = null;
 
@@ -235,7 +237,7 @@ namespace MimeNex.BiliServices
         private void WebSocket_Error(object? sender, SuperSocket.ClientEngine.ErrorEventArgs e)
         {
             // The failed socket is dropped before retrying so TryConnect can build a new one;
-            // Closed may also fire for the same failure and count a second attempt.
+            // Closed, which may also fire for the same failure, then skips the dropped socket.
             webSocket?.Dispose();
             webSocket = null;
 
