@@ -183,22 +183,8 @@ namespace EldeLix
         /// <param name="title"></param>
         public static void ShowError(string? message, string title = "应用程序错误")
         {
-            // The toast uses an image from the app folder as a file URI. If building or showing
-            // the toast throws, the catch falls back to a standard message box.
-            try
-            {
-                string url = $"file:///{AppDomain.CurrentDomain.BaseDirectory}Images/error2.jpg";
-
-                new ToastContentBuilder()
-                    .AddText(title, AdaptiveTextStyle.Title)
-                    .AddText(message)
-                    .AddInlineImage(new Uri(url), "s", true, AdaptiveImageCrop.Default)
-                    .Show();
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(message, title, MessageBoxButton.OK, MessageBoxImage.Error);
-            }
+            // The same toast, with the message box as fallback, that the live page shows.
+            LiveConfigViewModel.ShowError(message, title);
         }
     }
 }
