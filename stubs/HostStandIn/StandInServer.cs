@@ -1,6 +1,6 @@
 /*
- * Part of the stand-in for the live open platform and the music API server: builds the web app and
- * holds the data file and the helpers both halves share.
+ * Part of the stand-in for the live open platform, the music API server and the video info API:
+ * builds the web app and holds the data file and the helpers its parts share.
  */
 using System.Text.Json;
 
@@ -24,6 +24,7 @@ public static class StandInServer
         app.MapGet("/pictures/{name}", () => Results.Bytes(Convert.FromBase64String(BlankPng), "image/png"));
         LivePlatform.Map(app, data);
         MusicApi.Map(app, data);
+        VideoApi.Map(app, data);
         return app;
     }
 
@@ -39,6 +40,7 @@ public class StandInData
     public RoomData Room { get; set; }
     public ListenerData Listener { get; set; }
     public List<SongData> Songs { get; set; }
+    public List<NordaTix.SongInfo> Videos { get; set; }
 }
 
 public class RoomData
