@@ -2,7 +2,6 @@
  * Part of the stand-in for the video info API, which the app asks for the title of a requested BV:
  * GET /x/web-interface/view?bvid=..., answered from the videos of the data file.
  */
-using NordaTix;
 using static NordaTix.SongInfo;
 
 namespace HostStandIn;
