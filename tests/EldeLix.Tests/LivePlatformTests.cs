@@ -1,4 +1,6 @@
 using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using Bili_ObneriaSong.Models;
 using MimeNex.BiliServices;
@@ -93,5 +95,29 @@ public class LivePlatformTests(StandInFixture standIn)
             errors.TryTake(out error, TimeSpan.FromSeconds(1));
         }
         Assert.Equal("All WSS links failed to connect.", error);
+    }
+
+    [Fact]
+    public async Task StoppingASocketThatStillConnectsClosesIt()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var silent = listener.AcceptTcpClientAsync();
+        var socket = new BiliLiveWebSocketService();
+        var closed = new TaskCompletionSource<string>();
+        socket.OnClose += message => closed.TrySetResult(message);
+        socket.StartWebSocket(new LiveResult
+        {
+            data = new Data
+            {
+                websocket_info = new WebsocketInfo { auth_body = "{}", wss_link = [$"ws://localhost:{((IPEndPoint)listener.LocalEndpoint).Port}/sub"] }
+            }
+        });
+        using var accepted = await silent.WaitAsync(TimeSpan.FromSeconds(10));
+        await Task.Delay(500);
+
+        socket.StopWebSocket();
+        Assert.Equal("Connection closed by user.", await closed.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+        listener.Stop();
     }
 }

@@ -366,13 +366,14 @@ namespace MimeNex.BiliServices
                 if (webSocket != null)
                 {
                     // Close is only called for live or pending sockets; Dispose always runs so
-                    // event handlers on the old socket are released.
+                    // event handlers on the old socket are released. Closing a pending socket
+                    // raises Closed at once, whose handler has already disposed and dropped it.
                     if (webSocket.State == WebSocket4Net.WebSocketState.Open ||
                         webSocket.State == WebSocket4Net.WebSocketState.Connecting)
                     {
                         webSocket.Close();
                     }
-                    webSocket.Dispose();
+                    webSocket?.Dispose();
                     webSocket = null;
                 }
             }
