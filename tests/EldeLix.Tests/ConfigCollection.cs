@@ -15,7 +15,7 @@ public class ConfigCollection : ICollectionFixture<StandInFixture>
 }
 
 /// <summary>
-/// The stand-in for the live platform and the music API on a free loopback port.
+/// The stand-in for the live platform and the music API at localhost on a free port.
 /// </summary>
 public class StandInFixture : IAsyncLifetime
 {
@@ -34,7 +34,7 @@ public class StandInFixture : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
-        BaseUrl = $"http://127.0.0.1:{FreePort()}";
+        BaseUrl = $"http://localhost:{FreePort()}";
         app = StandInServer.Build(["--urls", BaseUrl]);
         await app.StartAsync();
     }

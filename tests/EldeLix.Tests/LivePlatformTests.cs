@@ -84,7 +84,7 @@ public class LivePlatformTests(StandInFixture standIn)
         {
             data = new Data
             {
-                websocket_info = new WebsocketInfo { auth_body = "{}", wss_link = [$"ws://127.0.0.1:{StandInFixture.FreePort()}/sub"] }
+                websocket_info = new WebsocketInfo { auth_body = "{}", wss_link = [$"ws://localhost:{StandInFixture.FreePort()}/sub"] }
             }
         });
 
