@@ -25,6 +25,11 @@ public class LivePlatformTests(StandInFixture standIn)
         return requests;
     }
 
+    private static LiveResult OneLink(string link) => new()
+    {
+        data = new Data { websocket_info = new WebsocketInfo { auth_body = "{}", wss_link = [link] } }
+    };
+
     /// <summary>
     /// Speaks in the room's chat until a socket of the room has taken the message.
     /// </summary>
@@ -80,13 +85,7 @@ public class LivePlatformTests(StandInFixture standIn)
         var socket = new BiliLiveWebSocketService();
         var errors = new BlockingCollection<string>();
         socket.OnError += error => errors.Add(error.Message);
-        socket.StartWebSocket(new LiveResult
-        {
-            data = new Data
-            {
-                websocket_info = new WebsocketInfo { auth_body = "{}", wss_link = [$"ws://localhost:{StandInFixture.FreePort()}/sub"] }
-            }
-        });
+        socket.StartWebSocket(OneLink($"ws://localhost:{StandInFixture.FreePort()}/sub"));
 
         var deadline = DateTime.UtcNow.AddSeconds(30);
         string? error = null;
@@ -106,13 +105,7 @@ public class LivePlatformTests(StandInFixture standIn)
         var socket = new BiliLiveWebSocketService();
         var closed = new TaskCompletionSource<string>();
         socket.OnClose += message => closed.TrySetResult(message);
-        socket.StartWebSocket(new LiveResult
-        {
-            data = new Data
-            {
-                websocket_info = new WebsocketInfo { auth_body = "{}", wss_link = [$"ws://localhost:{((IPEndPoint)listener.LocalEndpoint).Port}/sub"] }
-            }
-        });
+        socket.StartWebSocket(OneLink($"ws://localhost:{((IPEndPoint)listener.LocalEndpoint).Port}/sub"));
         using var accepted = await silent.WaitAsync(TimeSpan.FromSeconds(10));
         await Task.Delay(500);
 
