@@ -52,6 +52,7 @@ public class BliveUtilsServiceTests
     public void ExtractSongNameFromPointSongFindsTheNameOfARequest()
     {
         Assert.Equal("稻香 周杰伦", utils.ExtractSongNameFromPointSong("点歌 稻香 周杰伦 "));
+        Assert.Equal("稻香", utils.ExtractSongNameFromPointSong("点歌：稻香"));
         Assert.Null(utils.ExtractBvFromPointSong("点歌 稻香"));
     }
 

@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using MimeNex.Common;
 using MimeNex.Http_service;
@@ -33,6 +35,37 @@ public class MusicApiTests(StandInFixture standIn)
         Assert.Equal($"{standIn.BaseUrl}/media/{song.id}.wav", music.GetSongUrl(song.id.ToString(), "").data[0].url);
         Assert.Contains("[00:01.20]对这个世界", music.GetLyric(song.id.ToString(), "").lrc.lyric);
         Assert.Equal(404, music.GetLyric("1", "").code);
+    }
+
+    [Fact]
+    public async Task RepeatedPostsSendOneConnectionHeader()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var http = new HttpService(new BliveUtilsService());
+        var music = new WyPlayerService(http);
+        http.InitLiveConfig($"http://localhost:{((IPEndPoint)listener.LocalEndpoint).Port}", "", "");
+        var connectionHeaders = new List<string>();
+        var served = Task.Run(async () =>
+        {
+            using var client = await listener.AcceptTcpClientAsync();
+            var stream = client.GetStream();
+            var reader = new StreamReader(stream, Encoding.ASCII);
+            while (connectionHeaders.Count < 2)
+            {
+                for (var line = await reader.ReadLineAsync(); line != ""; line = await reader.ReadLineAsync())
+                {
+                    if (line!.StartsWith("Connection:")) connectionHeaders.Add(line);
+                }
+                await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\n\r\n{}"));
+            }
+        });
+
+        Assert.Equal("{}", music.GetKey());
+        Assert.Equal("{}", music.GetKey());
+        await served.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Equal(["Connection: keep-alive", "Connection: keep-alive"], connectionHeaders);
+        listener.Stop();
     }
 
     [Fact]

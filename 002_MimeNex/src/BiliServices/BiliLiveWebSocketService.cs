@@ -218,8 +218,11 @@ namespace MimeNex.BiliServices
 
         private void WebSocket_Closed(object? sender, EventArgs e)
         {
-            // While connecting, a socket that Error has already dropped had its failure counted.
-            if (isConnecting && sender != webSocket) return;
+            // Only the current socket's close counts. While connecting, a socket that Error has
+            // already dropped had its failure counted; a late close of a socket that a restart or
+            // retry has replaced leaves the new one alone. After a user stop no socket is left, and
+            // the stopped one's close is reported.
+            if (sender != webSocket && (isConnecting || webSocket != null)) return;
             webSocket?.Dispose();
             webSocket = null;
 
@@ -237,7 +240,9 @@ namespace MimeNex.BiliServices
         private void WebSocket_Error(object? sender, SuperSocket.ClientEngine.ErrorEventArgs e)
         {
             // The failed socket is dropped before retrying so TryConnect can build a new one;
-            // Closed, which may also fire for the same failure, then skips the dropped socket.
+            // Closed, which may also fire for the same failure, then skips the dropped socket. An
+            // error of a socket already dropped or replaced was counted, or no longer matters.
+            if (sender != webSocket) return;
             webSocket?.Dispose();
             webSocket = null;
 

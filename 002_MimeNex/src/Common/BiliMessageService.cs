@@ -186,19 +186,27 @@ public class BiliMessageService : BiliMessageMapper
                                 if(_liveConfig.playerModel_Bili && string.IsNullOrWhiteSpace(SongName))
                                 { 
                                     // Blocks on the title lookup inside the UI dispatcher
-                                    // callback.
-                                    songResult = JsonConvert.DeserializeObject<SongResult>(_biliRequestMapper.GetVideoTitleByBV(bvId).Result);
-                                    brrage = new Brrage()
+                                    // callback, outside the try above. A lookup that fails or
+                                    // finds no video drops the request, as that try does.
+                                    try
                                     {
-                                        avatar = dm.Uface,
-                                        fansCard = dm.FansMedalName,
-                                        level = dm.FansMedalLevel,
-                                        BV = bvId,
-                                        title = songResult.data.title,
-                                        userName = dm.Uname,
-                                        msg = dm.Msg,
-                                        playModel = "B"
-                                    };
+                                        songResult = JsonConvert.DeserializeObject<SongResult>(_biliRequestMapper.GetVideoTitleByBV(bvId).Result);
+                                        brrage = new Brrage()
+                                        {
+                                            avatar = dm.Uface,
+                                            fansCard = dm.FansMedalName,
+                                            level = dm.FansMedalLevel,
+                                            BV = bvId,
+                                            title = songResult.data.title,
+                                            userName = dm.Uname,
+                                            msg = dm.Msg,
+                                            playModel = "B"
+                                        };
+                                    }
+                                    catch (Exception)
+                                    {
+                                        return;
+                                    }
                                 }
                                 if(_liveConfig.playerModel_Wy)
                                 {

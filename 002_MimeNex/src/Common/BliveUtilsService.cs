@@ -168,7 +168,7 @@ public class BliveUtilsService : BliveUtilsMapper
     /// 正则：匹配点歌命令并捕获后面的文本（可能是歌名或 BV 号）
     /// </summary>
     private static readonly Regex PointSongByNameRegex =
-        new Regex(@"^点[个]?歌[：:，,]?\s+(.+)$",
+        new Regex(@"^点[个]?歌(?:[：:，,]|\s)\s*(.+)$",
             RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
     public string ExtractBvFromPointSong(string dmMsg)

@@ -81,14 +81,15 @@ public class HttpService : HttpMapper
 
     public string Post(string url, Dictionary<string, object> ArraryParams, string data, string token = "")
     {
-        // DefaultRequestHeaders is shared, so each call appends another Connection value to the
-        // same header.
-        client.DefaultRequestHeaders.Add("Connection", "keep-alive");
         var content = new StringContent(data);
         content.Headers.ContentType = MediaTypeHeaderValue.Parse("application/json");
+        // The Connection header goes on this request alone, so the shared client's headers stay
+        // the same however many calls run.
+        using var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = content };
+        request.Headers.Add("Connection", "keep-alive");
         try
         {
-            var response = client.PostAsync(url, content).Result;
+            var response = client.SendAsync(request).Result;
             var res = response.Content.ReadAsStringAsync().Result;
             return res;
         }
@@ -103,7 +104,7 @@ public class HttpService : HttpMapper
         try
         {
             // A new client per call, so each call can use its own base URL and token header.
-            var httpClient = new HttpClient
+            using var httpClient = new HttpClient
             {
                 BaseAddress = new Uri(baseUrl),
                 DefaultRequestHeaders =

@@ -29,12 +29,12 @@ public class WyPlayerService : WyPlayerMapper
         // The timestamp makes each poll URL differ, so a cached response for the same key is not
         // reused while the QR code is being scanned.
         return _httpmapper.Post("/login/qr/check?key="
-            + key + "&timestamp=" + DateTime.Now.ToLocalTime() + "`", null);
+            + key + "&timestamp=" + DateTime.Now.ToLocalTime(), null);
     }
 
     public  string createQRCode(string uniKey, bool qrimg)
     {
-        var url = "/login/qr/create?qrimg=true&key="+uniKey;
+        var url = "/login/qr/create?qrimg=" + qrimg.ToString().ToLower() + "&key="+uniKey;
         return _httpmapper.Post(url, null);
     }
 
@@ -136,7 +136,7 @@ public class WyPlayerService : WyPlayerMapper
 
     public wy_SongModel SearchSongList(string searchName, int limit)
     {
-        var response = _httpmapper.Post("/cloudsearch?keywords=" + searchName + "&limit="+limit
+        var response = _httpmapper.Post("/cloudsearch?keywords=" + Uri.EscapeDataString(searchName) + "&limit="+limit
             + "&timestamp=" + DateTime.Now.ToLocalTime(), null);
         // A null response body deserializes to null rather than throwing, so callers may still get
         // null here. Only a parse exception falls through to the 404 result.
