@@ -11,7 +11,7 @@ namespace EldeLix.Common;
 public class LrcParser
 {
     // 匹配带时间戳的正则表达式
-    private static readonly Regex LrcRegex = new(@"\[(\d{2}):(\d{2})\.(\d{2})\](.*)", RegexOptions.Compiled);
+    private static readonly Regex LrcRegex = new(@"\[(\d{2}):(\d{2})\.(\d{2,3})\](.*)", RegexOptions.Compiled);
 
     public static List<LyricLine> Parse(string lrcContent)
     {
@@ -23,16 +23,17 @@ public class LrcParser
         foreach (var line in lines)
         {
             var match = LrcRegex.Match(line);
-            // Lines without an mm:ss.xx stamp, such as metadata tags, are dropped.
+            // Lines without an mm:ss.xx or mm:ss.xxx stamp, such as metadata tags, are dropped.
             if (match.Success)
             {
                 var min = int.Parse(match.Groups[1].Value);
                 var sec = int.Parse(match.Groups[2].Value);
-                var ms = int.Parse(match.Groups[3].Value);
+                // Two digits are hundredths and three are thousandths, so both are read as ms.
+                var ms = int.Parse(match.Groups[3].Value.PadRight(3, '0'));
                 var text = match.Groups[4].Value.Trim();
 
-                // Treats the two digits as hundredths, e.g. "[01:23.45]" becomes 1 min 23.450 s.
-                var time = new TimeSpan(0, 0, min, sec, ms * 10); // 注意：这里简单按10ms处理，实际可能为100ms*n
+                // E.g. "[01:23.45]" becomes 1 min 23.450 s and "[01:23.456]" 1 min 23.456 s.
+                var time = new TimeSpan(0, 0, min, sec, ms);
 
                 lyrics.Add(new LyricLine
                 {

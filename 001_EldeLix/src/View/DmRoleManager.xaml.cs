@@ -91,8 +91,9 @@ namespace EldeLix.View
         /// <param name="e"></param>
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            // Acts on the grid's selected row, not on the row whose box raised the event.
-            var user = Users.SelectedItem as LiveRoomManager;
+            // Acts on the row whose box raised the event, whatever row is selected; a row recycled
+            // while scrolling raises it for the viewer it now shows.
+            var user = ((FrameworkElement)sender).DataContext as LiveRoomManager;
             if (ConfigliveRooms is not null && user is not null)
             {
                 var flag = ConfigliveRooms.Where(a => a.OpenId == user.OpenId).FirstOrDefault();
@@ -109,7 +110,7 @@ namespace EldeLix.View
 
         private void CheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
-            var user = Users.SelectedItem as LiveRoomManager;
+            var user = ((FrameworkElement)sender).DataContext as LiveRoomManager;
             if (ConfigliveRooms is not null && user is not null)
             {
                 var flag = ConfigliveRooms.Where(a => a.OpenId == user.OpenId).FirstOrDefault();
@@ -127,7 +128,7 @@ namespace EldeLix.View
         /// </summary>
         private void setChangeSong(object sender, RoutedEventArgs e)
         {
-            var user = Users.SelectedItem as LiveRoomManager;
+            var user = ((FrameworkElement)sender).DataContext as LiveRoomManager;
             if (ConfigliveRooms is not null && user is not null)
             {
                 var flag = ConfigliveRooms.Where(a => a.OpenId == user.OpenId).FirstOrDefault();
@@ -147,21 +148,21 @@ namespace EldeLix.View
         /// <param name="e"></param>
         private void SetRoomAdmin(object sender, RoutedEventArgs e)
         {
-            SetRoomAdmin(true);
+            SetRoomAdmin(true, ((FrameworkElement)sender).DataContext);
         }
 
         private void SetDeleteRoomAdmin(object sender, RoutedEventArgs e)
         {
-            SetRoomAdmin(false);
+            SetRoomAdmin(false, ((FrameworkElement)sender).DataContext);
         }
 
         /// <summary>
         /// Shared by the buttons and the moderator checkbox; true grants and false revokes
-        /// moderator status for the selected viewer.
+        /// moderator status for the viewer of the row that raised it.
         /// </summary>
-        public void SetRoomAdmin(bool IsRoomAdmin)
+        public void SetRoomAdmin(bool IsRoomAdmin, object row)
         {
-            var user = Users.SelectedItem as LiveRoomManager;
+            var user = row as LiveRoomManager;
             if (ConfigliveRooms is not null && user is not null)
             {
                 var flag = ConfigliveRooms.Where(a => a.OpenId == user.OpenId).FirstOrDefault();

@@ -176,10 +176,10 @@ namespace EldeLix.View
             // script executed in one document is gone after the next navigation.
             if (e.IsSuccess)
             {
-                // Polls every 500 ms for a video element. When one is found, the script posts
-                // video_status JSON on timeupdate, on fullscreen change and 100 ms after a double
-                // click, and posts video_ended on the ended event. fileName is read from the first
-                // element with the player's title class. All of these messages arrive in
+                // Polls every 500 ms for a video element. When one is found, polling stops and the
+                // script posts video_status JSON on timeupdate, on fullscreen change and 100 ms after
+                // a double click, and posts video_ended on the ended event. fileName is read from the
+                // first element with the player's title class. All of these messages arrive in
                 // OnWebMessageReceived.
                 string jsCode = @"
                      var timer;
@@ -187,6 +187,7 @@ namespace EldeLix.View
                     function waitForVideo() {
                         const video = document.querySelector('video');
                         if (video) { 
+                            clearInterval(timer);
                             observeVideo(video);
                         }  
                     }
@@ -439,6 +440,8 @@ namespace EldeLix.View
             {
                 if (String.IsNullOrEmpty(brrage.BV))
                 {
+                    // A music track with no play URL can't be played either; the queue moves on.
+                    WeakReferenceMessenger.Default.Send(new PlayCommonMessageNextVideo(null));
                     return;
                 }
                 try
@@ -452,15 +455,22 @@ namespace EldeLix.View
                         // playing under the web player.
                         mediaPlayer?.Stop();//关闭其他所有播放源
                         // .Result blocks the UI thread until the title lookup finishes; a failure
-                        // there jumps to the catch, which sets the title to "----".
-                        var content = _biliRequestMapper.GetVideoTitleByBV(this._BV).Result;
-
-                        // Only data.title of the parsed result is used.
-                        var videoInfo = JsonConvert.DeserializeObject<NordaTix.SongInfo.SongResult>(content);
-                        if (videoInfo != null)
+                        // there only sets the title to "----", and the video still loads.
+                        try
                         {
-                            video_title = videoInfo?.data?.title;
+                            var content = _biliRequestMapper.GetVideoTitleByBV(this._BV).Result;
 
+                            // Only data.title of the parsed result is used.
+                            var videoInfo = JsonConvert.DeserializeObject<NordaTix.SongInfo.SongResult>(content);
+                            if (videoInfo != null)
+                            {
+                                video_title = videoInfo?.data?.title;
+
+                            }
+                        }
+                        catch (Exception)
+                        {
+                            this.video_title = "----";
                         }
 
                         //加载页面
@@ -509,8 +519,10 @@ namespace EldeLix.View
 
                         lyric.Text = brrage.song.lyric;
                         // These lines feed ParseLyric and LoadLyricsAndHighlightCurrent on every
-                        // timer tick.
-                        lyrics = brrage.song.lyric.Split('\n');
+                        // timer tick; a song with no lyric text gets one empty line, and the last
+                        // song's matched line is cleared.
+                        lyrics = (brrage.song.lyric ?? "").Split('\n');
+                        getlyRic = "";
                         LyricWindow?.Show();
                     }
 
@@ -520,6 +532,9 @@ namespace EldeLix.View
                 {
                     
                     this.video_title = "----";
+                    // A request that can't be played, such as a malformed media URI, hands on to
+                    // the next one, so the queue does not stall.
+                    WeakReferenceMessenger.Default.Send(new PlayCommonMessageNextVideo(null));
                 }
             }
         }
@@ -656,7 +671,8 @@ namespace EldeLix.View
         private void BtnPause_Click(object sender, RoutedEventArgs e)
         {
             mediaPlayer.Pause();
-            timer.Stop();
+            // timer is null until the first audio request.
+            timer?.Stop();
         }
 
         /// <summary>
@@ -666,7 +682,7 @@ namespace EldeLix.View
         private void BtnStop_Click(object sender, RoutedEventArgs e)
         {
             mediaPlayer.Stop();
-            timer.Stop();
+            timer?.Stop();
             positionSlider.Value = 0;
         }
         #endregion
@@ -734,9 +750,11 @@ namespace EldeLix.View
                 // 更新进度条
                 double sliderValue = mediaPlayer.Position.TotalSeconds /
                                    mediaPlayer.NaturalDuration.TimeSpan.TotalSeconds * 100;
-                // Setting Value raises PositionSlider_ValueChanged, which writes this same
-                // position back to the MediaElement; isDragging is the only guard against that.
+                // Setting Value raises PositionSlider_ValueChanged; isDragging is held meanwhile so
+                // that handler does not write this same position back to the MediaElement.
+                isDragging = true;
                 positionSlider.Value = sliderValue;
+                isDragging = false;
 
                 // 更新时间显示
                 UpdateTimeDisplay();

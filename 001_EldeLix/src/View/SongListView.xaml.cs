@@ -38,9 +38,9 @@ namespace EldeLix.View
             SongList.DataContext = brrageList;
             SongList.ItemsSource = brrageList;
             Songscroll.ScrollToBottom();
-            // Starts unpinned with isTopFlag false, so the first toggleTop click takes the
-            // isTopFlag == false branch below.
-            this.Topmost = false;
+            // Starts pinned, as the icon and tooltip show, with isTopFlag false, so the first
+            // toggleTop click takes the isTopFlag == false branch below and unpins.
+            this.Topmost = true;
             isTop.Content = "\uE890";
             isTop.ToolTip = "取消置顶";
 
@@ -112,9 +112,9 @@ namespace EldeLix.View
                 {
                     // 兼容"60/600s"格式：支持数字后带可选的"s"，聚焦"xx/xxx"核心结构
                     // RegexOptions.IgnoreCase 忽略大小写，\s* 兼容/两侧可能的空格
-                    string pattern = @"(\d{1,3})s?\s*/\s*(\d{1,3})s?";
-                    // Matches a progress fragment such as "60s / 600s" anywhere in the title; more
-                    // than three digits on either side cannot match as a whole number.
+                    string pattern = @"(\d+)s?\s*/\s*(\d+)s?";
+                    // Matches a progress fragment such as "60s / 600s" anywhere in the title, each
+                    // number whole, however many digits it has.
                     Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
 
                     // 使用Match获取匹配结果
@@ -136,8 +136,8 @@ namespace EldeLix.View
                             // The title is shown only when the time parses; otherwise
                             // NowPlayingText keeps whatever was there before.
                             NowPlayingText.Text = title;
-                            // The hh format wraps past 24 hours and the parse is capped at 999
-                            // seconds, so for example 125 becomes 00:02:05.
+                            // The hh format wraps past 24 hours, so for example 125 becomes
+                            // 00:02:05.
                             string currentSecondTimeSpan = TimeSpan.FromSeconds(currentSecondValue).ToString(@"hh\:mm\:ss");
                             string totalSecondTimeSpan = TimeSpan.FromSeconds(totalSecondValue).ToString(@"hh\:mm\:ss");
                             timeText.Content = currentSecondTimeSpan + "/" + totalSecondTimeSpan;

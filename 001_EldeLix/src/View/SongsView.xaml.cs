@@ -81,18 +81,20 @@ namespace EldeLix.View
 
         private void PlayVideo(object sender, RoutedEventArgs e)
         {
-            // The grid may be bound to PlaybackQueue items, in which case this cast gives null and
-            // the index lookup throws.
-            ObservableCollection<Brrage>? brrages = this.queList.ItemsSource as ObservableCollection<Brrage>;
-            // Uses the grid's selected row rather than the row the button belongs to, so a click
-            // without a selection gives index -1.
-            WeakReferenceMessenger.Default.Send(new PlayVideoUpdateMessage(brrages[this.queList.SelectedIndex].BV));
+            // Uses the row the button belongs to, whatever row is selected. A row of the mock
+            // PlaybackQueue items is no request, so it sends nothing.
+            if (((FrameworkElement)sender).DataContext is Brrage brrage)
+            {
+                WeakReferenceMessenger.Default.Send(new PlayVideoUpdateMessage(brrage.BV));
+            }
         }
 
         private void deleteVideo(object sender, RoutedEventArgs e)
         {
-            ObservableCollection<Brrage>? brrages = this.queList.ItemsSource as ObservableCollection<Brrage>;
-            WeakReferenceMessenger.Default.Send(new DeleteVideoUpdateMessage(brrages[this.queList.SelectedIndex].BV));
+            if (((FrameworkElement)sender).DataContext is Brrage brrage)
+            {
+                WeakReferenceMessenger.Default.Send(new DeleteVideoUpdateMessage(brrage.BV));
+            }
         }
     }
 }

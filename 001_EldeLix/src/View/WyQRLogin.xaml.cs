@@ -50,6 +50,8 @@ namespace EldeLix.View
             timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromSeconds(3);
             timer.Tick += Timer_Tick;
+            // Closing the window stops polling, so the timer does not keep it alive.
+            Closed += (s, args) => timer.Stop();
 
             // 异步任务：获取二维码、设置初始状态
             Task.Run(() =>

@@ -197,6 +197,9 @@ namespace EldeLix.ViewModels
                     {
                         // 如果歌曲是正在播放的歌曲
                         Brrages.RemoveAt(existingSongIndex);
+                        // The following song now sits at Play_index; stepping back one keeps it
+                        // as the next song rather than skipping it.
+                        Play_index--;
                     }
                     else
                     {
@@ -211,10 +214,10 @@ namespace EldeLix.ViewModels
                     {
                         var cookie = _wyPlayerMapper.GetCookie();
                         wy_SongResult wyres = _wyPlayerMapper.GetSongUrl(newSong.song.id.ToString(), cookie);
-                        // If the lookup returns null, url becomes null. An empty data array throws
-                        // instead, and the catch below logs it and skips the Add, so the song ends
-                        // up removed from the queue rather than moved.
-                        newSong.song.url = wyres?.data[0]?.url;
+                        // A failed lookup, with no data or an empty data array, leaves url null;
+                        // the song is still moved, and SetPlayIndexChange fetches its URL again
+                        // when it plays.
+                        newSong.song.url = wyres?.data?.FirstOrDefault()?.url;
                     }
                     // 将歌曲移到播放列表的末尾
                     Brrages.Add(newSong);
@@ -227,8 +230,7 @@ namespace EldeLix.ViewModels
             }
             catch (Exception ex)
             {
-                // Errors are only logged. When the removal has already happened, the queue stays
-                // one item shorter.
+                // Errors are only logged.
                 Logger.Error(ex.Message);
                 return;
             }
@@ -626,8 +628,9 @@ namespace EldeLix.ViewModels
         {
             LiveStatus = LiveStatus.Success;
 
-            // Each open creates a new timer without stopping the previous one. The 10000 ms
+            // Each open stops the previous timer before creating a new one. The 10000 ms
             // interval means a heartbeat for the current game id every 10 seconds while connected.
+            timer?.Stop();
             timer = new()
             {
                 Interval = 10000
@@ -1152,10 +1155,12 @@ namespace EldeLix.ViewModels
             }
             catch (Exception ex)
             {
-                // On any failure the queue falls back to its last item. If that item fails again,
-                // RestPlay and SetPlayIndexChange keep calling each other, with no limit on how
-                // many times.
-                RestPlay();
+                // On any failure the queue falls back to its last item. If that item is the one
+                // that failed, nothing more is tried.
+                if (index != Brrages.Count - 1)
+                {
+                    RestPlay();
+                }
                 Logger.Error(ex.Message);
                 return;
             }
