@@ -13,11 +13,11 @@ namespace EldeLix.Tests;
 [Collection("config")]
 public class MusicApiTests(StandInFixture standIn)
 {
-    private WyPlayerService Music()
+    private WyPlayerService Music(string? baseUrl = null)
     {
         var http = new HttpService(new BliveUtilsService());
         var music = new WyPlayerService(http);
-        http.InitLiveConfig(standIn.BaseUrl, "", "");
+        http.InitLiveConfig(baseUrl ?? standIn.BaseUrl, "", "");
         return music;
     }
 
@@ -42,9 +42,7 @@ public class MusicApiTests(StandInFixture standIn)
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
-        var http = new HttpService(new BliveUtilsService());
-        var music = new WyPlayerService(http);
-        http.InitLiveConfig($"http://localhost:{((IPEndPoint)listener.LocalEndpoint).Port}", "", "");
+        var music = Music($"http://localhost:{((IPEndPoint)listener.LocalEndpoint).Port}");
         var connectionHeaders = new List<string>();
         var served = Task.Run(async () =>
         {
