@@ -7,6 +7,6 @@ namespace EldeLix.Common
     /// </summary>
     public class PlayCommonMessageNextVideo : ValueChangedMessage<object>
     {
-        public PlayCommonMessageNextVideo(object a) : base(a) { }
+        public PlayCommonMessageNextVideo(object value) : base(value) { }
     }
 }

@@ -71,7 +71,7 @@ namespace EldeLix.Models
             }
         }
 
-        public void ShowVideoPlayer(object ob)
+        public void ShowVideoPlayer(object parameter)
         {
             if (Application.Current.MainWindow != null)
             {

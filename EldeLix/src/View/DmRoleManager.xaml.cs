@@ -69,10 +69,10 @@ namespace EldeLix.View
                         var data = _dmData[i];
                         // SingleOrDefault throws if the stored list already holds two entries with
                         // the same OpenId.
-                        var flag = ConfigliveRooms.SingleOrDefault(a => a.OpenId == data.open_id);
+                        var stored = ConfigliveRooms.SingleOrDefault(a => a.OpenId == data.open_id);
                         // Only viewers not yet stored are added, with both rights off, so saved
                         // rights survive a reload.
-                        if (flag is null)
+                        if (stored is null)
                         {
                             ConfigliveRooms.Add(new LiveRoomManager() { IsOpen = false, IsRoomManager = false, OpenId = data.open_id, username = data.Uname, Uface = data.Uface });
                         }
@@ -96,10 +96,10 @@ namespace EldeLix.View
             var user = ((FrameworkElement)sender).DataContext as LiveRoomManager;
             if (ConfigliveRooms is not null && user is not null)
             {
-                var flag = ConfigliveRooms.Where(a => a.OpenId == user.OpenId).FirstOrDefault();
-                if (flag is not null)
+                var stored = ConfigliveRooms.Where(a => a.OpenId == user.OpenId).FirstOrDefault();
+                if (stored is not null)
                 {
-                    flag.IsOpen = true;
+                    stored.IsOpen = true;
                     // The full list is serialized every time, which also persists any merged
                     // viewers that were never saved.
                     liveConfig.liveRoomManagers = JsonConvert.SerializeObject(ConfigliveRooms);
@@ -113,10 +113,10 @@ namespace EldeLix.View
             var user = ((FrameworkElement)sender).DataContext as LiveRoomManager;
             if (ConfigliveRooms is not null && user is not null)
             {
-                var flag = ConfigliveRooms.Where(a => a.OpenId == user.OpenId).FirstOrDefault();
-                if (flag is not null)
+                var stored = ConfigliveRooms.Where(a => a.OpenId == user.OpenId).FirstOrDefault();
+                if (stored is not null)
                 {
-                    flag.IsOpen = false;
+                    stored.IsOpen = false;
                     liveConfig.liveRoomManagers = JsonConvert.SerializeObject(ConfigliveRooms);
                     _biliUtilsMapper.SaveConfig(liveConfig);
                 }
@@ -131,10 +131,10 @@ namespace EldeLix.View
             var user = ((FrameworkElement)sender).DataContext as LiveRoomManager;
             if (ConfigliveRooms is not null && user is not null)
             {
-                var flag = ConfigliveRooms.Where(a => a.OpenId == user.OpenId).FirstOrDefault();
-                if (flag is not null)
+                var stored = ConfigliveRooms.Where(a => a.OpenId == user.OpenId).FirstOrDefault();
+                if (stored is not null)
                 {
-                    flag.IsOpen = true;
+                    stored.IsOpen = true;
                     liveConfig.liveRoomManagers = JsonConvert.SerializeObject(ConfigliveRooms);
                     _biliUtilsMapper.SaveConfig(liveConfig);
                 }
@@ -165,10 +165,10 @@ namespace EldeLix.View
             var user = row as LiveRoomManager;
             if (ConfigliveRooms is not null && user is not null)
             {
-                var flag = ConfigliveRooms.Where(a => a.OpenId == user.OpenId).FirstOrDefault();
-                if (flag is not null)
+                var stored = ConfigliveRooms.Where(a => a.OpenId == user.OpenId).FirstOrDefault();
+                if (stored is not null)
                 {
-                    flag.IsRoomManager = IsRoomAdmin;
+                    stored.IsRoomManager = IsRoomAdmin;
                     liveConfig.liveRoomManagers = JsonConvert.SerializeObject(ConfigliveRooms);
                     _biliUtilsMapper.SaveConfig(liveConfig);
                 }

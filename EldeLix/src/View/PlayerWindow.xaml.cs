@@ -105,7 +105,7 @@ namespace EldeLix.View
         /// Last matched lyric text; ParseLyric returns it when no stamp equals the current second,
         /// so the shown line stays until the next stamp is reached.
         /// </summary>
-        private string getlyRic = "";
+        private string lastLyric = "";
 
         /// <summary>
         /// InitializeAsync is async void, so the constructor returns before web.CoreWebView2
@@ -522,7 +522,7 @@ namespace EldeLix.View
                         // timer tick; a song with no lyric text gets one empty line, and the last
                         // song's matched line is cleared.
                         lyrics = (brrage.song.lyric ?? "").Split('\n');
-                        getlyRic = "";
+                        lastLyric = "";
                         LyricWindow?.Show();
                     }
 
@@ -557,26 +557,24 @@ namespace EldeLix.View
                 string timeStr = timePattern.Match(line).Value;
                 if (!string.IsNullOrWhiteSpace(timeStr))
                 {
-                    string name = formatTime(timeStr);
+                    string stamp = formatTime(timeStr);
                     // Only mm:ss is kept, so matching is to the second and fractions never affect
                     // which line is chosen.
-                    string regexName = name.Substring(0, 5);
+                    string minutesAndSeconds = stamp.Substring(0, 5);
 
-                    TimeSpan time = TimeSpan.ParseExact(regexName, "mm\\:ss", null);
-                    long timeName = (long)time.TotalSeconds;
+                    TimeSpan time = TimeSpan.ParseExact(minutesAndSeconds, "mm\\:ss", null);
+                    long stampSeconds = (long)time.TotalSeconds;
 
+                    long positionSeconds = (long)position.TotalSeconds;
+                    if (stampSeconds == positionSeconds)
                     {
-                        long nameLong = (long)position.TotalSeconds;
-                        if (timeName == nameLong)
-                        {
-                            getlyRic = line.Replace(timeStr, "");
-                            return getlyRic;
-                        }
+                        lastLyric = line.Replace(timeStr, "");
+                        return lastLyric;
                     }
                 }
             }
             // With no match the previous line is returned, or an empty string before any match.
-            return getlyRic;
+            return lastLyric;
         }
 
 

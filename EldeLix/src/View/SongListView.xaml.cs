@@ -94,7 +94,7 @@ namespace EldeLix.View
         /// <param name="brrages"></param>
         /// <param name="endPlay"></param>
         /// <param name="title"></param>
-        public void UpdateplayInfo(ObservableCollection<Brrage> brrages, bool endPlay, string title)
+        public void UpdatePlayInfo(ObservableCollection<Brrage> brrages, bool endPlay, string title)
         {
             // On end of play the list is not rebound and the time and progress bar keep their last
             // values.
@@ -153,7 +153,7 @@ namespace EldeLix.View
                             timeText.Content = "00:00:00 / 00:00:00";
                             timeProbar.Value = 0;
                             timeProbar.Maximum = 100;
-                            EldeLix.Common.Logger.Error("UpdateplayInfo----解析时间失败!");
+                            EldeLix.Common.Logger.Error("UpdatePlayInfo----解析时间失败!");
                         }
                     }
                     else

@@ -159,11 +159,11 @@ namespace EldeLix.View
                 await SafeWriteToFileAsync(authPath, result.cookie);
 
                 //缓存用户登录信息
-                string RS = await Task.Run(() => _playerMapper.GetLoginStatus(Newtonsoft.Json.JsonConvert.SerializeObject(new
+                string loginStatus = await Task.Run(() => _playerMapper.GetLoginStatus(Newtonsoft.Json.JsonConvert.SerializeObject(new
                 {
                     cookie = result.cookie
                 })));
-                var userInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<NordaTix.wy_UserInfo>(RS);
+                var userInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<NordaTix.wy_UserInfo>(loginStatus);
                 if (userInfo != null)
                 {
                     // With any other code the timer keeps running, so the next tick may get 803

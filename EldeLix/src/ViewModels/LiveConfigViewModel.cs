@@ -840,7 +840,7 @@ namespace EldeLix.ViewModels
             var window = sender as PlayerWindow;
             // Assumes the sender is a PlayerWindow; any other sender makes window null and this
             // line throws.
-            songListView.UpdateplayInfo(Brrages, window._hasReachedEnd, e);
+            songListView.UpdatePlayInfo(Brrages, window._hasReachedEnd, e);
         }
 
         public static void ShowError(string message, string title = "应用程序错误")
@@ -1124,9 +1124,9 @@ namespace EldeLix.ViewModels
                     item.Tip = "";
                 }
 
-                var item2 = Brrages[index];
+                var selected = Brrages[index];
 
-                item2.Tip = "当前播放";
+                selected.Tip = "当前播放";
 
                 IsPlay = true;
 
@@ -1134,15 +1134,15 @@ namespace EldeLix.ViewModels
 
                 // For "wy" entries a fresh play URL is fetched at play time and stored in BV,
                 // which is the field the player and the BV-based messages use.
-                if (item2.playModel == "wy")
+                if (selected.playModel == "wy")
                 {
                     string cookie = _wyPlayerMapper.GetCookie();
 
-                    wy_SongResult wyres = _wyPlayerMapper.GetSongUrl(item2.song.id.ToString(), cookie);
-                    item2.BV = wyres?.data[0]?.url;
+                    wy_SongResult wyres = _wyPlayerMapper.GetSongUrl(selected.song.id.ToString(), cookie);
+                    selected.BV = wyres?.data[0]?.url;
                 }
 
-                PlayerWindowManager.ShowPlayer(item2);
+                PlayerWindowManager.ShowPlayer(selected);
 
                 if (!_LiveConfig.IsOpenLyric)
                 {
@@ -1159,7 +1159,7 @@ namespace EldeLix.ViewModels
                 // that failed, nothing more is tried.
                 if (index != Brrages.Count - 1)
                 {
-                    RestPlay();
+                    ResetPlay();
                 }
                 Logger.Error(ex.Message);
                 return;
@@ -1169,7 +1169,7 @@ namespace EldeLix.ViewModels
         /// <summary>
         /// 重置所有播放数据等
         /// </summary>
-        public void RestPlay()
+        public void ResetPlay()
         {
             // An empty queue gives -1, so nothing is played.
             Play_index = Brrages.Count - 1;

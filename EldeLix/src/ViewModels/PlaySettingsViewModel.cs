@@ -31,7 +31,7 @@ namespace EldeLix.ViewModels
 
         public RelayCommand SaveConfig {
             get { return new RelayCommand(() => {
-                var b = new Wpf.Ui.Controls.MessageBox
+                var messageBox = new Wpf.Ui.Controls.MessageBox
                 {
                     Title = "提示!",
                     Content = "保存成功",
@@ -40,7 +40,7 @@ namespace EldeLix.ViewModels
                 };
                 // The dialog task is not awaited, so the save below runs at once instead of
                 // waiting for the user to confirm.
-                var result = b.ShowDialogAsync();
+                var result = messageBox.ShowDialogAsync();
                 _bliveUtilsMapper.SaveConfig(LiveConfig);
             }); }
         }

@@ -79,8 +79,8 @@ namespace MimeNex.BiliServices
         {
             // The heartbeat response is not inspected, and exceptions from the post reach the
             // caller.
-            var c1 = new Requests.c<string>(game_id);
-            var result = _httpMapper.Bli_Post("/v2/app/heartbeat", JsonConvert.SerializeObject(c1));
+            var heartbeatBody = new Requests.HeartbeatBody<string>(game_id);
+            _httpMapper.Bli_Post("/v2/app/heartbeat", JsonConvert.SerializeObject(heartbeatBody));
         }
 
         /// <summary>

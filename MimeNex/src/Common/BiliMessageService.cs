@@ -112,14 +112,14 @@ public class BiliMessageService : BiliMessageMapper
                         // track URL, and that URL is what the queue compares.
                         if (!string.IsNullOrWhiteSpace(SongName))
                         {
-                            var songBrackets = _wyPlayerMapper.SearchSongList(SongName, 10);
-                            if (songBrackets.code == 200)
+                            var searchResult = _wyPlayerMapper.SearchSongList(SongName, 10);
+                            if (searchResult.code == 200)
                             {
-                                if (songBrackets.result.songCount > 0)
+                                if (searchResult.result.songCount > 0)
                                 {
                                     // Only the first search hit is used. The requested text, not
                                     // the found track's name, becomes the title.
-                                    var s = songBrackets.result.songs[0];
+                                    var s = searchResult.result.songs[0];
                                     var id = s.id.ToString();
                                     var cookie = _wyPlayerMapper.GetCookie();
                                     song = new Wy_Song();
@@ -134,10 +134,10 @@ public class BiliMessageService : BiliMessageMapper
                                     }
 
                                     song.img = s.al?.picUrl;
-                                    var songUrlStr = _wyPlayerMapper.GetSongUrl(id, cookie);
+                                    var songUrlResult = _wyPlayerMapper.GetSongUrl(id, cookie);
                                     // Throws if data is null or empty. The outer catch then drops
                                     // the whole message silently.
-                                    bvId = songUrlStr?.data[0]?.url;
+                                    bvId = songUrlResult?.data[0]?.url;
                                     var songLyric = _wyPlayerMapper.GetLyric(id,cookie);
                                     // A failed lyric fetch gets the error text. A successful fetch
                                     // with an empty lrc leaves lyric unset.

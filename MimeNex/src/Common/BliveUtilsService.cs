@@ -14,9 +14,9 @@ public class BliveUtilsService : BliveUtilsMapper
     /// </summary>
     public string Md5(string source)
     {
-        var haxi = MD5.Create();
+        var md5 = MD5.Create();
         var writebuffer = Encoding.UTF8.GetBytes(source);
-        var hexString = haxi.ComputeHash(writebuffer)
+        var hexString = md5.ComputeHash(writebuffer)
             .Aggregate((string?)null, (current, b) => current + b.ToString("x2"));
         return hexString;
     }
@@ -89,7 +89,7 @@ public class BliveUtilsService : BliveUtilsMapper
         return Convert.ToBase64String(hash);
     }
 
-    private static readonly string bassPath = AppDomain.CurrentDomain.BaseDirectory + "config";
+    private static readonly string basePath = AppDomain.CurrentDomain.BaseDirectory + "config";
 
     /// <summary>
     /// On first run, creates the folder and an empty file, then returns defaults in memory only.
@@ -98,12 +98,12 @@ public class BliveUtilsService : BliveUtilsMapper
     public LiveConfig ReadConfig()
     {
         // 检查目录是否存在，不存在则创建
-        if (!Directory.Exists(bassPath))
+        if (!Directory.Exists(basePath))
         {
-            Directory.CreateDirectory(bassPath);
+            Directory.CreateDirectory(basePath);
         }
 
-        var filePath = Path.Combine(bassPath, "Linge.config");
+        var filePath = Path.Combine(basePath, "Linge.config");
 
         // 检查文件是否存在，不存在则创建
         if (!File.Exists(filePath))
@@ -136,12 +136,12 @@ public class BliveUtilsService : BliveUtilsMapper
 
     public void SaveConfig(LiveConfig liveConfig)
     {
-        if (!Directory.Exists(bassPath))
+        if (!Directory.Exists(basePath))
         {
-            Directory.CreateDirectory(bassPath);
+            Directory.CreateDirectory(basePath);
         }
 
-        var filePath = Path.Combine(bassPath, "Linge.config");
+        var filePath = Path.Combine(basePath, "Linge.config");
         if (File.Exists(filePath) == false)
         {
             File.Create(filePath).Close();

@@ -12,7 +12,7 @@ public interface HttpMapper
     /// <summary>
     /// data is the request body; it defaults to an empty body, since StringContent refuses null.
     /// </summary>
-    string Post(string url, Dictionary<string, object> ArraryParams, string data = "", string token = "");
+    string Post(string url, Dictionary<string, object> arrayParams, string data = "", string token = "");
 
     string NewGet(string baseUrl, string url, string token = "1");
 }

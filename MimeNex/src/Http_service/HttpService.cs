@@ -79,7 +79,7 @@ public class HttpService : HttpMapper
         }
     }
 
-    public string Post(string url, Dictionary<string, object> ArraryParams, string data, string token = "")
+    public string Post(string url, Dictionary<string, object> arrayParams, string data, string token = "")
     {
         var content = new StringContent(data);
         content.Headers.ContentType = MediaTypeHeaderValue.Parse("application/json");

@@ -8,11 +8,11 @@ public class Requests
     /// <summary>
     /// The heartbeat body: {"game_id":"…"}.
     /// </summary>
-    public class c<T>
+    public class HeartbeatBody<T>
     {
         public T game_id { get; set; }
 
-        public c(T game_id)
+        public HeartbeatBody(T game_id)
         {
             this.game_id = game_id;
         }
