@@ -56,7 +56,7 @@ namespace EldeLix.View
         /// Last request passed to playVideo, kept so InitializeWebView2WithEdgeProfile can replay
         /// it if playVideo ran before the WebView2 core existed.
         /// </summary>
-        private Bili_ObneriaSong.Models.Brrage brrage;
+        private Brrage brrage;
         /// <summary>
         /// Latch that makes the web-mode end check send the next-request message once; it is
         /// cleared when a later status reports a time below the duration.
@@ -73,7 +73,7 @@ namespace EldeLix.View
         /// </summary>
         private DispatcherTimer timer;
         private string video_title;
-        private EldeLix_Mapper.BiliServices.BiliRequestMapper? _biliRequestMapper;
+        private BiliRequestMapper? _biliRequestMapper;
 
         private TimeSpan _currentPosition;
         /// <summary>
@@ -111,7 +111,7 @@ namespace EldeLix.View
         /// InitializeAsync is async void, so the constructor returns before web.CoreWebView2
         /// exists; AsyncLoadWebView checks for that and does nothing until then.
         /// </summary>
-        public PlayerWindow(EldeLix_Mapper.BiliServices.BiliRequestMapper biliRequestMapper)
+        public PlayerWindow(BiliRequestMapper biliRequestMapper)
         {
 
             InitializeComponent();
@@ -160,7 +160,7 @@ namespace EldeLix.View
         /// 调用播放视频方法
         /// </summary>
         /// <param name="brrage"></param>
-        public void playVideo(Bili_ObneriaSong.Models.Brrage brrage)
+        public void playVideo(Brrage brrage)
         {
             // The request is stored before loading so it can be replayed after initialization if
             // the core is not ready yet.
@@ -491,10 +491,6 @@ namespace EldeLix.View
                         // The trailing space separates the song title from the " - time" text that
                         // UpdateTimeDisplay appends.
                         video_title = brrage.title + " ";
-                        if (!string.IsNullOrWhiteSpace(brrage.song?.lyric))
-                        {
-                            var re = Uri.EscapeUriString(brrage.song?.lyric);
-                        }
                         // Creates a fresh timer for this song and stops the previous one, so only
                         // one timer ticks.
                         InitializeTimer();
@@ -502,7 +498,7 @@ namespace EldeLix.View
                         // Pauses any audio or video in the current web page as well as the
                         // MediaElement before the switch.
                         pause();//--先暂停
-                        mediaPlayer.Visibility = Visibility.Visible; ;
+                        mediaPlayer.Visibility = Visibility.Visible;
                         // In this mode BV holds the media URI itself; a malformed value throws
                         // here and lands in the catch.
                         mediaPlayer.Source = new Uri(brrage.BV);

@@ -99,7 +99,7 @@ namespace EldeLix.View
                 // The blocking HTTP call runs off the UI thread because this method is entered
                 // from the DispatcherTimer tick.
                 string responseJson = await Task.Run(() => _playerMapper.CheckQRStatus(_unikey));
-                NordaTix.wy_checkModel result = Newtonsoft.Json.JsonConvert.DeserializeObject<NordaTix.wy_checkModel>(responseJson);
+                NordaTix.wy_checkModel result = JsonConvert.DeserializeObject<NordaTix.wy_checkModel>(responseJson);
                 // Any code other than 800, 802 or 803 is ignored, so polling just continues every
                 // 3 seconds.
                 switch (result.code)
@@ -159,11 +159,11 @@ namespace EldeLix.View
                 await SafeWriteToFileAsync(authPath, result.cookie);
 
                 //缓存用户登录信息
-                string loginStatus = await Task.Run(() => _playerMapper.GetLoginStatus(Newtonsoft.Json.JsonConvert.SerializeObject(new
+                string loginStatus = await Task.Run(() => _playerMapper.GetLoginStatus(JsonConvert.SerializeObject(new
                 {
                     cookie = result.cookie
                 })));
-                var userInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<NordaTix.wy_UserInfo>(loginStatus);
+                var userInfo = JsonConvert.DeserializeObject<NordaTix.wy_UserInfo>(loginStatus);
                 if (userInfo != null)
                 {
                     // With any other code the timer keeps running, so the next tick may get 803

@@ -814,7 +814,6 @@ namespace EldeLix.ViewModels
 
             WeakReferenceMessenger.Default.Register<PlayCommonMessageNextVideo>(this, (r, m) =>
             {
-                _ = m.Value;
                 PlayNext();
             });
         }
@@ -908,11 +907,10 @@ namespace EldeLix.ViewModels
                 switch (commandName)
                 {
                     case "/添加切歌权限":
-                        var currentUserLockSong = liveRoomManagers.FirstOrDefault(a => a.OpenId == user.open_id);
                         // Only users with IsRoomManager may grant or revoke playback rights. The
                         // target is matched by display name among users seen in chat, and the
                         // first match wins.
-                        if (currentUserLockSong is not null && currentUserLockSong.IsRoomManager)
+                        if (currentUser is not null && currentUser.IsRoomManager)
                         {
                             var dminfo = dmDatas.FirstOrDefault(a => a.Uname == parameter);
                             if (dminfo is not null)
@@ -924,9 +922,7 @@ namespace EldeLix.ViewModels
 
                     case "/删除切歌权限":
 
-                        var currentUserUnLockSong = liveRoomManagers.FirstOrDefault(a => a.OpenId == user.open_id);
-
-                        if (currentUserUnLockSong is not null && currentUserUnLockSong.IsRoomManager)
+                        if (currentUser is not null && currentUser.IsRoomManager)
                         {
                             var dminfo = dmDatas.FirstOrDefault(a => a.Uname == parameter);
                             if (dminfo is not null)

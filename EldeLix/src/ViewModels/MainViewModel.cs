@@ -12,7 +12,6 @@ using System.Text.RegularExpressions;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
-using static System.Formats.Asn1.AsnWriter;
 
 namespace EldeLix.ViewModels
 {
@@ -206,8 +205,8 @@ namespace EldeLix.ViewModels
                         case "直播配置":
                             // The returned task is not awaited, so the command returns while the
                             // dialog is still open.
-                            var result = messageBox.ShowDialogAsync();
-                            break; ;
+                            _ = messageBox.ShowDialogAsync();
+                            break;
                         case "歌曲点播预览":break;
                         case "播放设置":break;
                     }

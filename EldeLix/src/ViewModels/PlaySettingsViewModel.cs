@@ -40,7 +40,7 @@ namespace EldeLix.ViewModels
                 };
                 // The dialog task is not awaited, so the save below runs at once instead of
                 // waiting for the user to confirm.
-                var result = messageBox.ShowDialogAsync();
+                _ = messageBox.ShowDialogAsync();
                 _bliveUtilsMapper.SaveConfig(LiveConfig);
             }); }
         }

@@ -14,17 +14,16 @@ namespace EldeLix.ViewModels
     /// </summary>
     public class SongsViewModel : ObservableObject
     {
-        private ObservableCollection<Bili_ObneriaSong.Models.Brrage> _barrage;
+        private ObservableCollection<Brrage> _barrage;
         public SongsViewModel() {
             // Replaces the whole collection reference on each update; the registration is weak, so
             // it does not keep this view model alive.
             WeakReferenceMessenger.Default.Register<SongsUpdatedMessage>(this, (r, m) =>
             {
-                var result = m.Value;
-                Brrages = result;
+                Brrages = m.Value;
             });
         }
-        public ObservableCollection<Bili_ObneriaSong.Models.Brrage> Brrages
+        public ObservableCollection<Brrage> Brrages
         {
             get { return _barrage; }
             set

@@ -104,7 +104,7 @@ namespace MimeNex.BiliServices
         /// - 设置弹幕消息回调
         /// </para>
         /// </remarks>
-        public new void StartWebSocket(LiveResult liveResult)
+        public void StartWebSocket(LiveResult liveResult)
         {
             if (liveResult?.data?.websocket_info == null)
             {
@@ -311,7 +311,7 @@ namespace MimeNex.BiliServices
                        break;
                    case Operation.ServerNotify:
                        //处理发送的信息
-                       OnDataReceived?.Invoke(System.Text.Encoding.UTF8.GetString(packet.PacketBody)); 
+                       OnDataReceived?.Invoke(Encoding.UTF8.GetString(packet.PacketBody)); 
                        break;
                }
            }

@@ -123,7 +123,7 @@ public class BiliMessageService : BiliMessageMapper
                                     var id = s.id.ToString();
                                     var cookie = _wyPlayerMapper.GetCookie();
                                     song = new Wy_Song();
-                                    song.id = Convert.ToInt64(id);
+                                    song.id = s.id;
                                     song.name = SongName;
                                     if (s != null)
                                     {

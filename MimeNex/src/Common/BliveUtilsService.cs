@@ -55,7 +55,7 @@ public class BliveUtilsService : BliveUtilsMapper
         // An empty secret returns an empty signature instead of throwing from HMACSHA256.
         if (string.IsNullOrEmpty(secret))
         {
-            return secret = string.Empty;
+            return string.Empty;
         }
 
         var encoding = new UTF8Encoding();

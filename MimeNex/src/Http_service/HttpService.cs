@@ -44,12 +44,12 @@ public class HttpService : HttpMapper
         // The header lines are in alphabetical order and joined by \n with no trailing newline.
         // Any change here must be matched by the headers added below, or the signature will not
         // verify.
-        var stringToSign = ($"x-bili-accesskeyid:{_AccessKeyId}\n" +
+        var stringToSign = $"x-bili-accesskeyid:{_AccessKeyId}\n" +
                             $"x-bili-content-md5:{contentMd5}\n" +
                             $"x-bili-signature-method:HMAC-SHA256\n" +
                             $"x-bili-signature-nonce:{nonce}\n" +
                             $"x-bili-signature-version:1.0\n" +
-                            $"x-bili-timestamp:{timestamp}").ToString();
+                            $"x-bili-timestamp:{timestamp}";
         var signature = _bliveUtilsMapper.HmacSHA256(stringToSign, _AccessKeySecret);
         using var request = new HttpRequestMessage(HttpMethod.Post, url);
         request.Headers.Add("Accept", "application/json");
@@ -113,11 +113,9 @@ public class HttpService : HttpMapper
                 }
             };
 
-            var responseTask = httpClient.GetAsync(url);
-            var response = responseTask.Result;
+            var response = httpClient.GetAsync(url).Result;
             var result = response.Content.ReadAsStringAsync().Result;
             response.Dispose();
-            responseTask.Dispose();
             return result;
         }
         catch (Exception ex)

@@ -109,16 +109,14 @@ public class WyPlayerService : WyPlayerMapper
     {
         try
         {
-            var authFile = AppContext.BaseDirectory + "config/auth.config";
-            if (File.Exists(authFile))
+            if (File.Exists(authPath))
             {
-                var fileRead = File.ReadAllText(authFile);
+                var fileRead = File.ReadAllText(authPath);
                 if (string.IsNullOrEmpty(fileRead))
                 {
                     return false;
                 }
                 var wyUserInfo = GetWy_UserInfo();
-                var baseobj = new wy_UserInfo();
                 if (wyUserInfo.data.Code != 400)
                 {
                     return true;
