@@ -26,17 +26,17 @@ namespace EldeLix.Common
         /// <param name="level">日志等级</param>
         public static void Log(string message, string level = "Info")
         {
-            // 2. 格式化日志内容
+            // 格式化日志内容
             var fullMessage = $"[{DateTime.Now:yyyy-MM-dd HH:mm:ss}] [{level}] {message}";
 
-            // 3. 加锁：确保同一时间只有一个线程写入文件
+            // 加锁：确保同一时间只有一个线程写入文件
             lock (_lock)
             {
                 // Errors while creating the folder or writing are swallowed so logging never
                 // throws to callers.
                 try
                 {
-                    // 1. 确保目录存在
+                    // 确保目录存在
                     if (!Directory.Exists(LogDirectory))
                     {
                         // The relative folder resolves against the current working directory.
