@@ -660,13 +660,13 @@ namespace EldeLix.ViewModels
             WeakReferenceMessenger.Default.Send(new SongsUpdatedMessage(Brrages));
         }
 
-        private void _BiliMessageMapper_AddNewSongPlay(ObservableCollection<Brrage> arg1, int index)
+        private void _BiliMessageMapper_AddNewSongPlay(ObservableCollection<Brrage> songs, int index)
         {
             // Takes the mapper's collection as the queue, replacing the current reference. Any
             // view still holding the old collection keeps showing stale data until
             // SongsUpdatedMessage reaches it.
-            Brrages = arg1;
-            WeakReferenceMessenger.Default.Send(new SongsUpdatedMessage(arg1));
+            Brrages = songs;
+            WeakReferenceMessenger.Default.Send(new SongsUpdatedMessage(songs));
             songListView?.SongListViewScrollBottom();
             // Playback is only started by a new request when nothing is playing. Otherwise the
             // song simply waits in the queue.
@@ -677,9 +677,9 @@ namespace EldeLix.ViewModels
             }
         }
 
-        private void BiliMessageMapper_ProcessCommand(string arg1, DmData arg2)
+        private void BiliMessageMapper_ProcessCommand(string command, DmData user)
         {
-            ProcessCommand(arg1, arg2);
+            ProcessCommand(command, user);
         }
 
         private void BiliMessageMapper_UpdateDmData(DmData obj)
